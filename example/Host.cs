@@ -33,7 +33,7 @@ public static class Host
         string folder = Path.Combine(AppContext.BaseDirectory, "mod");
         var info = JsonDocument.Parse(File.ReadAllText(Path.Combine(folder, "modinfo.json"))).RootElement;
         ModManager.ActiveMods.Add(new() { id = info.GetProperty("id").GetString(), name = info.GetProperty("name").GetString(), path = folder });
-        if (expedition) ModManager.ActiveMods.Add(new() { id = "expeditionenhance", name = "Expedition Enhanced" });
+        if (expedition) ModManager.ActiveMods.Add(new() { id = "expeditionenhanced", name = "Expedition Enhanced" });
         rainWorld.OnModsInit();
         rainWorld.PostModsInit();
         return type.GetCustomAttribute<BepInPlugin>();
@@ -59,13 +59,13 @@ public static class Host
         scene.creature.PlaceInRoom(room);
         scene.camera.room = room;
         scene.camera.followCreature = scene.player;
-        if (expedition) ExpeditionsEnhanced.StartExpedition(room, start, "unl-SniperRifle");
-        else
+        if (!expedition)
         {
             room.abstractRoom.AddEntity(SaveState.AbstractPhysicalObjectFromString(world, $"ID.100<oA>SniperRifle<oA>{start}<oA>5"));
             room.abstractRoom.AddEntity(SaveState.AbstractPhysicalObjectFromString(world, $"ID.101<oA>ScavengerBomb<oA>{start}"));
         }
         room.Loaded();
+        if (expedition) ExpeditionsEnhanced.StartExpedition(room, start, "unl-SniperRifle");
         scene.rifle = (Weapon)room.abstractRoom.entities.First(e => e.type.value == "SniperRifle").realizedObject;
         scene.player.Grab(scene.rifle, 0);
         scene.player.Grab(room.abstractRoom.entities.First(e => e.type == AbstractPhysicalObject.AbstractObjectType.ScavengerBomb).realizedObject, 1);

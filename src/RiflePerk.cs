@@ -32,12 +32,13 @@ public class RiflePerk : CustomPerk
 
 
     /// <summary>
-    /// Adds the rifle only as an abstract entity; it is realized later when the room realizes its
-    /// entities.
+    /// Adds the rifle to the start room and realizes it there, as the room is already realized when
+    /// OnStart runs.
     /// </summary>
     public override void OnStart(Room room, WorldCoordinate position)
     {
         AbstractRifle abstractRifle = new AbstractRifle(room.world, position, room.game.GetNewID());
         room.abstractRoom.AddEntity(abstractRifle);
+        abstractRifle.RealizeInRoom();
     }
 }

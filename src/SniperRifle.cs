@@ -274,8 +274,8 @@ namespace SniperRifle
                             aimDir.y = LerpCircEaseIn(aimDir.y, realAimDir + wobblePos, 0.25f);
 
                             // Left/right nudges zoom, signed by facing so pushing forward goes
-                            // farther; assumes aimDir.x is non-zero, else the division gives NaN.
-                            this.zoom = Mathf.Clamp(zoom + (input.x * 0.00025f * (aimDir.x / Mathf.Abs(aimDir.x))), 0, (MaxZoom + 0.0005f));
+                            // farther; with no facing yet, pushing right goes farther.
+                            this.zoom = Mathf.Clamp(zoom + (input.x * 0.00025f * Mathf.Sign(aimDir.x)), 0, (MaxZoom + 0.0005f));
 
                             // During the first few ticks after a shot (reload above 115 of 120)
                             // the aim kicks upward as recoil.
@@ -435,10 +435,6 @@ namespace SniperRifle
                     {
                         unfocus = true;
                     }
-                }
-                else
-                {
-                    unfocus = true;
                 }
             }
             else

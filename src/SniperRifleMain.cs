@@ -73,7 +73,7 @@ public class SniperRifleMain : BaseUnityPlugin
         {
             // Perk registration happens only when that mod id is active, so the soft dependency is
             // not touched otherwise.
-            if (mod.id == "expeditionenhance")
+            if (mod.id == "expeditionenhanced")
             {
                 ExpeditionEnhancedSupport();
             }

@@ -1,6 +1,6 @@
 // Stand-in for Expedition Enhanced, the mod that adds custom Expedition perks: it keeps the registered
 // perks, and an expedition started with a selected OnStart perk gets that perk's start items and its
-// OnStart call in the start room, before the room realizes its entities.
+// OnStart call in the start room, which is already realized.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,7 +40,11 @@ namespace ExpeditionEnhanced
             {
                 if (!perks.TryGetValue(id, out var perk) || perk.PerkType != CustomPerkType.OnStart) continue;
                 for (int i = 0; i < perk.StartObjectCount; i++)
-                    room.abstractRoom.AddEntity(new AbstractPhysicalObject(room.world, perk.StartItem, null, position, room.game.GetNewID()));
+                {
+                    var item = new AbstractPhysicalObject(room.world, perk.StartItem, null, position, room.game.GetNewID());
+                    room.abstractRoom.AddEntity(item);
+                    item.RealizeInRoom();
+                }
                 perk.OnStart(room, position);
             }
         }

@@ -46,7 +46,7 @@ namespace UnityEngine
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static float InverseLerp(float a, float b, float value) => a != b ? Clamp((value - a) / (b - a), 0f, 1f) : 0f;
-        public static float Abs(float f) => Math.Abs(f);
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
     }
 
     public static class Random

@@ -93,7 +93,7 @@ public class RifleTests
         ExpeditionsEnhanced.StartExpedition(scene.room, scene.player.abstractPhysicalObject.pos, "unl-SniperRifle");
         Assert.Equal(count, scene.room.abstractRoom.entities.Count);
 
-        ModManager.ActiveMods.Add(new() { id = "expeditionenhance" });
+        ModManager.ActiveMods.Add(new() { id = "expeditionenhanced" });
         try { Host.rainWorld.PostModsInit(); } finally { ModManager.ActiveMods.RemoveAt(ModManager.ActiveMods.Count - 1); }
         var entities = Host.BuildGame(false, true).room.abstractRoom.entities;
         Assert.IsType<ScavengerBomb>(Assert.Single(entities, e => e.type == AbstractPhysicalObject.AbstractObjectType.ScavengerBomb).realizedObject);
