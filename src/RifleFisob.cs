@@ -28,14 +28,14 @@ sealed class RifleFisob : Fisob
     {
         // CustomData holds the ammo count as text; empty or null data falls back to "5", and
         // unparsable text also gives 5.
-        string ammoBonus = entitySaveData.CustomData;
-        if (string.IsNullOrEmpty(ammoBonus))
+        string ammoText = entitySaveData.CustomData;
+        if (string.IsNullOrEmpty(ammoText))
         {
-            ammoBonus = "5";
+            ammoText = "5";
         }
         AbstractRifle abstractSniper = new AbstractRifle(world, entitySaveData.Pos, entitySaveData.ID)
         {
-            Ammo = int.TryParse(ammoBonus, out int result) ? result : 5,
+            Ammo = int.TryParse(ammoText, out int result) ? result : 5,
         };
         // Sandbox-placed rifles always start with 5 rounds, whatever the save data held.
         if (unlock != null)

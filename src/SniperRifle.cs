@@ -88,7 +88,7 @@ namespace SniperRifle
 
         public override void DrawSprites(RoomCamera.SpriteLeaser sLeaser, RoomCamera rCam, float timeStacker, Vector2 camPos)
         {
-            Vector2 vector = Vector2.Lerp(firstChunk.lastPos, firstChunk.pos, timeStacker);
+            Vector2 drawPos = Vector2.Lerp(firstChunk.lastPos, firstChunk.pos, timeStacker);
 
             float laserFade = Mathf.Lerp(lastLaserAlpha, laserAlpha, timeStacker);
 
@@ -109,8 +109,8 @@ namespace SniperRifle
                 (sLeaser.sprites[0] as CustomFSprite).verticeColors[2] = Custom.RGB2RGBA(this.color, Mathf.Pow(laserFade, 2) * 0.75f);
                 (sLeaser.sprites[0] as CustomFSprite).verticeColors[3] = Custom.RGB2RGBA(this.color, Mathf.Pow(laserFade, 2) * 0.75f);
 
-                (sLeaser.sprites[0] as CustomFSprite).MoveVertice(0, vector + AimDir() * 92f + Custom.PerpendicularVector(AimDir()) * 0.5f - camPos);
-                (sLeaser.sprites[0] as CustomFSprite).MoveVertice(1, vector + AimDir() * 92f - Custom.PerpendicularVector(AimDir()) * 0.5f - camPos);
+                (sLeaser.sprites[0] as CustomFSprite).MoveVertice(0, drawPos + AimDir() * 92f + Custom.PerpendicularVector(AimDir()) * 0.5f - camPos);
+                (sLeaser.sprites[0] as CustomFSprite).MoveVertice(1, drawPos + AimDir() * 92f - Custom.PerpendicularVector(AimDir()) * 0.5f - camPos);
                 (sLeaser.sprites[0] as CustomFSprite).MoveVertice(2, spriteCorner - Custom.PerpendicularVector(AimDir()) * 0.5f - camPos);
                 (sLeaser.sprites[0] as CustomFSprite).MoveVertice(3, spriteCorner + Custom.PerpendicularVector(AimDir()) * 0.5f - camPos);
             }
