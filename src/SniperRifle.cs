@@ -42,7 +42,7 @@ namespace SniperRifle
             Abstr = abstr;
             bodyChunks = new BodyChunk[1];
 
-            bodyChunks[0] = new BodyChunk(this, 0, new Vector2(0f, 0f), 10f, 0.3f);
+            bodyChunks[0] = new BodyChunk(this, 0, Vector2.zero, 10f, 0.3f);
             bodyChunkConnections = new BodyChunkConnection[0];
             airFriction = 0.999f;
             gravity = 0.9f;
@@ -117,8 +117,8 @@ namespace SniperRifle
 
 
             sLeaser.sprites[1].x = Mathf.Lerp(firstChunk.lastPos.x, firstChunk.pos.x, timeStacker) - camPos.x;
-            sLeaser.sprites[1].y = Mathf.Lerp(firstChunk.lastPos.y, firstChunk.pos.y, timeStacker) - camPos.y; ;
-            sLeaser.sprites[1].rotation = Custom.AimFromOneVectorToAnother(new Vector2(0f, 0f), AimDir()) - 90f;
+            sLeaser.sprites[1].y = Mathf.Lerp(firstChunk.lastPos.y, firstChunk.pos.y, timeStacker) - camPos.y;
+            sLeaser.sprites[1].rotation = Custom.AimFromOneVectorToAnother(Vector2.zero, AimDir()) - 90f;
 
             // Flipping scaleY when aiming left keeps the sprite upright instead of upside down.
             if (AimDir().x < 0f)
@@ -368,7 +368,7 @@ namespace SniperRifle
                     {
                         room.PlaySound(SoundID.Bomb_Explode, firstChunk, false, 1f, 1f);
                         room.AddObject(new Explosion.ExplosionLight(AimPos(), 50f, 1f, 7, Color.white));
-                        room.AddObject(new Explosion.ExplosionLight(laserHitPos, 20f, 1f, 3, new Color(1f, 1f, 1f)));
+                        room.AddObject(new Explosion.ExplosionLight(laserHitPos, 20f, 1f, 3, Color.white));
                         room.InGameNoise(new Noise.InGameNoise(this.AimPos(), 8000f, this, 1f));
                         float damage = 300;
 
@@ -503,7 +503,7 @@ namespace SniperRifle
             }
         }
 
-        private Vector3 realCamPos;
+        private Vector2 realCamPos;
         private Vector2 realCorner;
 
         bool focused;

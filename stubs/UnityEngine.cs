@@ -22,14 +22,6 @@ namespace UnityEngine
         public override string ToString() => $"({x:0.0}, {y:0.0})";
         public static Vector2 Lerp(Vector2 a, Vector2 b, float t) => a + (b - a) * Mathf.Clamp(t, 0f, 1f);
         public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-        public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0f);
-        public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
-    }
-
-    public struct Vector3
-    {
-        public float x, y, z;
-        public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
     }
 
     public struct Color
